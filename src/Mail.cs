@@ -32,7 +32,7 @@ namespace LibMail
         /// <summary>
         /// 邮件信息
         /// </summary>
-        public MailInfo Info = new MailInfo();
+        public MailInfo Info;
         /// <summary>
         /// 收件邮箱
         /// </summary>
